@@ -34,8 +34,7 @@ namespace RLT
             CodeToString = ResourceFileToDic();
 
             logDirectory = Application.StartupPath + "\\logs";
-            logFileName = logDirectory + "\\logfile_" + DateTime.Now.ToShortDateString() + ".log";
-            logFileName = logFileName.Replace("/", "_");
+            logFileName = logDirectory + "\\logfile_" + DateTime.Now.ToShortDateString().Replace("/", "_") + ".log";
 
             if (!Directory.Exists(logDirectory))
                 Directory.CreateDirectory(logDirectory);
