@@ -78,7 +78,7 @@ namespace RLT
             string dummy;
             string def = string.Empty;
 
-            TextReader dummyReader = new StreamReader(rofs2Path + "\\resource\\Bootdata\\Languages.txt");
+            TextReader dummyReader = new StreamReader(rofs2Path + "\\resource\\Bootdata\\languages.txt");
             try
             {
                 while ((dummy = dummyReader.ReadLine()) != null)
@@ -390,7 +390,7 @@ namespace RLT
 
                 if (Report != null)
                 {
-                    Report(this, new OperationProgress(iFile + iFolder + 1, rofs2Paths.Count + folderPaths.Count, "Unknown File Name"));
+                    Report(this, new OperationProgress(iFile + iFolder, rofs2Paths.Count + folderPaths.Count, "Unknown File Name"));
                 }
 
                 if ((iFile >= rofs2Paths.Count) && (iFolder >= folderPaths.Count))
@@ -579,7 +579,7 @@ namespace RLT
         {
             string destFilename = Element.Substring(rofs2Path.Length + 1);
             destFilename = Path.Combine(extractedPath, destFilename);
-            string pathOnly = destFilename.Substring(0, destFilename.LastIndexOf(Path.DirectorySeparatorChar));
+            string pathOnly = Path.GetDirectoryName(destFilename);
             try
             {
                 if (!Directory.Exists(pathOnly))
