@@ -270,7 +270,7 @@ namespace RLT
                 SearchOption.AllDirectories);
 
             // For deleting all RSC langcode file in all folders
-            string[] RSC_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*" + LangCode + "*.rsc",
+            string[] RSC_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*_" + LangCode + ".rsc",
                 SearchOption.AllDirectories);
 
             string result;
@@ -408,11 +408,11 @@ namespace RLT
             TextReader dummyReader = new StreamReader(Path.Combine(rofs2Path, "resource\\Bootdata\\languages.txt"));
             while ((dummy = dummyReader.ReadLine()) != null)
             {
-                if (!dummy.Contains(LangCode))
+                if (!dummy.Split(',')[0].Equals(LangCode))
                 {
                     if (dummy.Contains(",d"))
                         dummy = dummy.Substring(0, dummy.IndexOf(','));
-                    if (dummy.Contains(defaultLang))
+                    if (dummy.Length > 0 && dummy.Equals(defaultLang))
                         dummy = dummy + ",d";
                     dummy2 = dummy2 + dummy;
                     dummy2 = dummy2 + Environment.NewLine;
@@ -460,7 +460,7 @@ namespace RLT
             string[] O_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.o0" + (LangCode.Length > 2 ? LangCode : "0" + LangCode),
                 SearchOption.AllDirectories);
 
-            string[] RSC_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*" + LangCode + "*.rsc",
+            string[] RSC_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*_" + LangCode + ".rsc",
                 SearchOption.AllDirectories);
 
             string[] ChnPRC = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*ChnPRC*.*",

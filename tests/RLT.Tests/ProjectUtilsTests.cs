@@ -82,10 +82,11 @@ namespace RLT.Tests
             string[] wanted =
             {
                 "resource/apps/calc.r31", "resource/xhtml/31/help/index.htm", "sys/bin/Zi8Core.dll", "sys/bin/Elocl.31",
-                "system/data/srsf_1_31.bin", "private/10009d8f/ecom-2-0.spi", "resource/qwerty/PtiQwertyprcchinese.rsc"
+                "system/data/srsf_1_31.bin", "private/10009d8f/ecom-2-0.spi", "resource/qwerty/PtiQwertyprcchinese.rsc",
+                "resource/plugins/hwr_31.rsc"
             };
             MakeTree("01,d\r\n31", wanted);
-            MakeTree("01,d\r\n31", "resource/apps/calc.r02", "resource/xhtml/02/index.htm");
+            MakeTree("01,d\r\n31", "resource/apps/calc.r02", "resource/xhtml/02/index.htm", "resource/apps/v3100.rsc");
             utils.updateValues(root, export, "31", "PrcChinese", "01");
             FailOnException();
 
@@ -95,6 +96,7 @@ namespace RLT.Tests
                 Assert.Equal(file, File.ReadAllText(Path.Combine(export, file)));
             Assert.False(File.Exists(Path.Combine(export, "resource/apps/calc.r02")));
             Assert.False(Directory.Exists(Path.Combine(export, "resource/xhtml/02")));
+            Assert.False(File.Exists(Path.Combine(export, "resource/apps/v3100.rsc")));
         }
 
         [Fact]
@@ -131,8 +133,9 @@ namespace RLT.Tests
         [Fact]
         public void RemoveDeletesTheLanguageAndRewritesLanguagesTxt()
         {
-            MakeTree("01,d\r\n02\r\n31", "resource/apps/calc.r02", "resource/apps/calc.r01",
-                "resource/applicationhelps/02/help.htm", "sys/bin/Elocl.02", "sys/bin/Elocl.31");
+            MakeTree("01,d\r\n02\r\n31\r\n102", "resource/apps/calc.r02", "resource/apps/calc.r01",
+                "resource/applicationhelps/02/help.htm", "sys/bin/Elocl.02", "sys/bin/Elocl.31",
+                "resource/plugins/hwr_02.rsc", "resource/apps/v2002.rsc");
             List<int> progress = new List<int>();
             utils.Report += (sender, e) => progress.Add(e.Progress);
             utils.updateValues(root, "", "02", "French", "31");
@@ -146,13 +149,21 @@ namespace RLT.Tests
             Assert.False(File.Exists(Path.Combine(root, "sys/bin/Elocl.02")));
             Assert.False(Directory.Exists(Path.Combine(root, "resource/applicationhelps/02")));
             Assert.True(File.Exists(Path.Combine(root, "resource/apps/calc.r01")));
+            Assert.False(File.Exists(Path.Combine(root, "resource/plugins/hwr_02.rsc")));
             Assert.True(File.Exists(Path.Combine(root, "sys/bin/Elocl.31")));
-            Assert.Equal(new[] { "01", "31" }, utils.LangFileToList(LangFile()));
+            Assert.True(File.Exists(Path.Combine(root, "resource/apps/v2002.rsc")));
+            Assert.Equal(new[] { "01", "31", "102" }, utils.LangFileToList(LangFile()));
             Assert.Equal("31", utils.detectDefault());
             byte[] bytes = File.ReadAllBytes(Path.Combine(root, "resource/Bootdata/languages.txt"));
             Assert.Equal(new byte[] { 0xFF, 0xFE, (byte)'0', 0 }, new[] { bytes[0], bytes[1], bytes[2], bytes[3] });
             Assert.All(progress, p => Assert.InRange(p, 0, 100));
             Assert.Equal(100, progress[progress.Count - 1]);
+
+            // With no default chosen, no line is marked ",d".
+            utils.updateValues(root, "", "31", "PrcChinese", "");
+            utils.removeCodeFromTxt();
+            Assert.Equal(new[] { "01", "102" }, utils.LangFileToList(LangFile()));
+            Assert.Equal("", utils.detectDefault());
         }
 
         private static string ReadLog()
