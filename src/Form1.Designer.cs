@@ -505,7 +505,9 @@ namespace RLT
 
         private void BrowseExt_Click(object sender, EventArgs e)
         {
-            extractedTxt.Text = funcs.ChooseFolder();
+            var folderPath = funcs.ChooseFolder();
+            if (String.IsNullOrEmpty(folderPath)) return;
+            extractedTxt.Text = folderPath;
             if (rofsPath.Text.Equals(extractedTxt.Text))
             {
                 MessageBox.Show("ROFS2路径不能与导出语言的保存路径相同." +
@@ -624,6 +626,7 @@ namespace RLT
             cSize.Text = null;
             remove.Visible = false;
             extractedTxt.Text = null;
+            con1 = false;
             newSizeLbl.Visible = false;
             newSizeTxt.Visible = false;
             sizeClearLbl.Visible = false;
