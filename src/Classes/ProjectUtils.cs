@@ -60,31 +60,31 @@ namespace RLT
 
         public Dictionary<string, string> ResourceFileToDic()
         {
-            Dictionary<string, string> nameCodeDic = new Dictionary<string, string>();
-            StringReader strreader = new StringReader(Resources.allLanguages);
+            Dictionary<string, string> codeNameDic = new Dictionary<string, string>();
+            StringReader reader = new StringReader(Resources.allLanguages);
             string s;
-            while ((s = strreader.ReadLine()) != null)
+            while ((s = reader.ReadLine()) != null)
             {
-                string tmp = s.Substring(0, s.IndexOf(" "));
+                string code = s.Substring(0, s.IndexOf(" "));
                 string name = s.Substring(s.IndexOf(" ") + 1);
-                nameCodeDic.Add(tmp, name);
+                codeNameDic.Add(code, name);
             }
-            nameCodeDic.Add("", "");
-            return nameCodeDic;
+            codeNameDic.Add("", "");
+            return codeNameDic;
         }
 
         public string detectDefault()
         {
-            string dummy;
+            string line;
             string def = string.Empty;
 
-            TextReader dummyReader = new StreamReader(rofs2Path + "\\resource\\Bootdata\\languages.txt");
+            TextReader reader = new StreamReader(rofs2Path + "\\resource\\Bootdata\\languages.txt");
             try
             {
-                while ((dummy = dummyReader.ReadLine()) != null)
+                while ((line = reader.ReadLine()) != null)
                 {
-                    if (dummy.Contains(",d"))
-                        def = dummy.Substring(0, dummy.IndexOf(","));
+                    if (line.Contains(",d"))
+                        def = line.Substring(0, line.IndexOf(","));
                 }
             }
             catch (Exception e)
@@ -96,7 +96,7 @@ namespace RLT
                 }
             }
 
-            dummyReader.Close();
+            reader.Close();
 
             return def;
         }
@@ -123,26 +123,26 @@ namespace RLT
 
         public List<string> LangFileToList(string filePath)
         {
-            StreamReader dummyReader = new StreamReader(filePath);
-            string dummy;
+            StreamReader reader = new StreamReader(filePath);
+            string line;
 
             List<string> items = new List<string>();
 
             try
             {
-                while ((dummy = dummyReader.ReadLine()) != null)
+                while ((line = reader.ReadLine()) != null)
                 {
-                    if (dummy.Equals(""))
+                    if (line.Equals(""))
                     {
                     }
                     else
                     {
-                        if (dummy.Contains(",d"))
+                        if (line.Contains(",d"))
                         {
-                            dummy = dummy.Substring(0, dummy.IndexOf(","));
+                            line = line.Substring(0, line.IndexOf(","));
                         }
 
-                        items.Add(dummy);
+                        items.Add(line);
                     }
                 }
             }
@@ -154,19 +154,19 @@ namespace RLT
                     ExceptionFired(this, new ExceptionEventArgs(e, true));
                 }
             }
-            dummyReader.Close();
+            reader.Close();
 
             return items;
         }
 
         public string LangFileToString(string filePath)
         {
-            StreamReader dummyReader = new StreamReader(filePath);
+            StreamReader reader = new StreamReader(filePath);
             string read = null;
 
             try
             {
-                read = dummyReader.ReadToEnd();
+                read = reader.ReadToEnd();
             }
             catch (Exception e)
             {
@@ -176,14 +176,14 @@ namespace RLT
                     ExceptionFired(this, new ExceptionEventArgs(e, true));
                 }
             }
-            dummyReader.Close();
+            reader.Close();
 
             return read;
         }
 
-        public long GetDirectorySize(string p)
+        public long GetDirectorySize(string path)
         {
-            List<string> files = GetFilesRecursive(p);
+            List<string> files = GetFilesRecursive(path);
 
             long size = 0;
             foreach (string name in files)
@@ -200,7 +200,7 @@ namespace RLT
             return size;
         }
 
-        private List<string> GetFilesRecursive(string b)
+        private List<string> GetFilesRecursive(string path)
         {
             // 1.
             // Store results in the file results list.
@@ -212,7 +212,7 @@ namespace RLT
 
             // 3.
             // Add initial directory.
-            stack.Push(b);
+            stack.Push(path);
 
             // 4.
             // Continue while there are directories to process
@@ -247,30 +247,30 @@ namespace RLT
 
         public string updateFolderSize(long size)
         {
-            double q = (double)size / 1024 / 1024;
-            string w = q.ToString();
-            if (w.Substring(w.IndexOf('.') + 1).Length > 3)
-                w = w.Substring(0, w.IndexOf('.') + 3) + " Mb";
+            double megabytes = (double)size / 1024 / 1024;
+            string text = megabytes.ToString();
+            if (text.Substring(text.IndexOf('.') + 1).Length > 3)
+                text = text.Substring(0, text.IndexOf('.') + 3) + " Mb";
 
-            return w;
+            return text;
         }
 
         public void RemoveLangFiles()
         {
             // For deleting all R*** langcode file in all folders
-            string[] R_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.r" + LangCode,
+            string[] rFiles = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.r" + LangCode,
                 SearchOption.AllDirectories);
 
             // For deleting all H*** langcode file in all folders
-            string[] H_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.h" + LangCode,
+            string[] hFiles = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.h" + LangCode,
                 SearchOption.AllDirectories);
 
             // For deleting all O*** langcode file in all folders
-            string[] O_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.o0" + (LangCode.Length > 2 ? LangCode : "0" + LangCode),
+            string[] oFiles = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.o0" + (LangCode.Length > 2 ? LangCode : "0" + LangCode),
                 SearchOption.AllDirectories);
 
             // For deleting all RSC langcode file in all folders
-            string[] RSC_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*_" + LangCode + ".rsc",
+            string[] rscFiles = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*_" + LangCode + ".rsc",
                 SearchOption.AllDirectories);
 
             string result;
@@ -278,10 +278,10 @@ namespace RLT
             List<String> folderPaths = new List<String>();
 
             // Add string array to files list
-            rofs2Paths.AddRange(R_txT);
-            rofs2Paths.AddRange(H_txT);
-            rofs2Paths.AddRange(O_txT);
-            rofs2Paths.AddRange(RSC_txT);
+            rofs2Paths.AddRange(rFiles);
+            rofs2Paths.AddRange(hFiles);
+            rofs2Paths.AddRange(oFiles);
+            rofs2Paths.AddRange(rscFiles);
 
             // Add string value to file list
             result = rofs2Path + "\\resource\\applicationhelps\\" + LangCode;
@@ -403,36 +403,36 @@ namespace RLT
 
         public void removeCodeFromTxt()
         {
-            string dummy;
-            string dummy2 = "";
-            TextReader dummyReader = new StreamReader(Path.Combine(rofs2Path, "resource\\Bootdata\\languages.txt"));
-            while ((dummy = dummyReader.ReadLine()) != null)
+            string line;
+            string newText = "";
+            TextReader reader = new StreamReader(Path.Combine(rofs2Path, "resource\\Bootdata\\languages.txt"));
+            while ((line = reader.ReadLine()) != null)
             {
-                if (!dummy.Split(',')[0].Equals(LangCode))
+                if (!line.Split(',')[0].Equals(LangCode))
                 {
-                    if (dummy.Contains(",d"))
-                        dummy = dummy.Substring(0, dummy.IndexOf(','));
-                    if (dummy.Length > 0 && dummy.Equals(defaultLang))
-                        dummy = dummy + ",d";
-                    dummy2 = dummy2 + dummy;
-                    dummy2 = dummy2 + Environment.NewLine;
+                    if (line.Contains(",d"))
+                        line = line.Substring(0, line.IndexOf(','));
+                    if (line.Length > 0 && line.Equals(defaultLang))
+                        line = line + ",d";
+                    newText = newText + line;
+                    newText = newText + Environment.NewLine;
                 }
             }
-            dummyReader.Close();
+            reader.Close();
             try
             {
-                dummy2 = dummy2.Remove(dummy2.LastIndexOf(Environment.NewLine));
-                dummy2 = dummy2.TrimEnd();
-                dummy2 = dummy2.TrimStart();
+                newText = newText.Remove(newText.LastIndexOf(Environment.NewLine));
+                newText = newText.TrimEnd();
+                newText = newText.TrimStart();
 
             }
             catch (Exception)
             {
                 // DONT GIVE ANY INFO ABOUT ERROR
             }
-            TextWriter dummyWriter = new StreamWriter(Path.Combine(rofs2Path, "resource\\Bootdata\\languages.txt"));
-            dummyWriter.WriteLine(dummy2);
-            dummyWriter.Close();
+            TextWriter writer = new StreamWriter(Path.Combine(rofs2Path, "resource\\Bootdata\\languages.txt"));
+            writer.WriteLine(newText);
+            writer.Close();
         }
 
         public void convertLangFile()
@@ -451,16 +451,16 @@ namespace RLT
 
         public void copyFileCreateFolders()
         {
-            string[] R_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.r" + LangCode,
+            string[] rFiles = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.r" + LangCode,
                 SearchOption.AllDirectories);
 
-            string[] H_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.h" + LangCode,
+            string[] hFiles = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.h" + LangCode,
                 SearchOption.AllDirectories);
 
-            string[] O_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.o0" + (LangCode.Length > 2 ? LangCode : "0" + LangCode),
+            string[] oFiles = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*.o0" + (LangCode.Length > 2 ? LangCode : "0" + LangCode),
                 SearchOption.AllDirectories);
 
-            string[] RSC_txT = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*_" + LangCode + ".rsc",
+            string[] rscFiles = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*_" + LangCode + ".rsc",
                 SearchOption.AllDirectories);
 
             string[] ChnPRC = Directory.GetFiles(rofs2Path + Path.DirectorySeparatorChar, "*ChnPRC*.*",
@@ -469,10 +469,10 @@ namespace RLT
             string result;
             List<string> items = new List<string>();
 
-            items.AddRange(R_txT);
-            items.AddRange(H_txT);
-            items.AddRange(O_txT);
-            items.AddRange(RSC_txT);
+            items.AddRange(rFiles);
+            items.AddRange(hFiles);
+            items.AddRange(oFiles);
+            items.AddRange(rscFiles);
             items.AddRange(ChnPRC);
 
             // Add string value to file list
@@ -525,19 +525,19 @@ namespace RLT
             items.Add(result);
 
             int iLangCode = Int32.Parse(LangCode);
-            string LanCode2 = iLangCode.ToString();
+            string unpaddedLangCode = iLangCode.ToString();
             if ((iLangCode > 0) && (iLangCode < 10))
             {
-                result = rofs2Path + "\\system\\data\\srsf_0_" + LanCode2 + ".bin";
+                result = rofs2Path + "\\system\\data\\srsf_0_" + unpaddedLangCode + ".bin";
                 items.Add(result);
 
-                result = rofs2Path + "\\system\\data\\srsf_1_" + LanCode2 + ".bin";
+                result = rofs2Path + "\\system\\data\\srsf_1_" + unpaddedLangCode + ".bin";
                 items.Add(result);
 
-                result = rofs2Path + "\\system\\data\\srsf_2_" + LanCode2 + ".bin";
+                result = rofs2Path + "\\system\\data\\srsf_2_" + unpaddedLangCode + ".bin";
                 items.Add(result);
 
-                result = rofs2Path + "\\system\\data\\srsf_4_" + LanCode2 + ".bin";
+                result = rofs2Path + "\\system\\data\\srsf_4_" + unpaddedLangCode + ".bin";
                 items.Add(result);
 
             }
@@ -611,9 +611,9 @@ namespace RLT
             }
             catch (Exception ex)
             {
-                StreamWriter tmpSW = new StreamWriter(logDirectory + "\\errlog.log");
-                tmpSW.WriteLine(ex.Message);
-                tmpSW.Close();
+                StreamWriter errorWriter = new StreamWriter(logDirectory + "\\errlog.log");
+                errorWriter.WriteLine(ex.Message);
+                errorWriter.Close();
 
                 if (ExceptionFired != null)
                     ExceptionFired(this, new ExceptionEventArgs(ex, true));
