@@ -202,33 +202,26 @@ namespace RLT
 
         private List<string> GetFilesRecursive(string path)
         {
-            // 1.
             // Store results in the file results list.
             List<string> result = new List<string>();
 
-            // 2.
             // Store a stack of our directories.
             Stack<string> stack = new Stack<string>();
 
-            // 3.
             // Add initial directory.
             stack.Push(path);
 
-            // 4.
             // Continue while there are directories to process
             while (stack.Count > 0)
             {
-                // A.
                 // Get top directory
                 string dir = stack.Pop();
 
                 try
                 {
-                    // B
                     // Add all files at this directory to the result List.
                     result.AddRange(Directory.GetFiles(dir, "*.*"));
 
-                    // C
                     // Add all directories at this directory.
                     foreach (string dn in Directory.GetDirectories(dir))
                     {
@@ -237,7 +230,6 @@ namespace RLT
                 }
                 catch
                 {
-                    // D
                     // Could not open the directory
                 }
             }
