@@ -10,8 +10,8 @@ namespace RLT
     public class Form1 : Form
     {
         private IContainer components = null;
-        private bool con = false;
-        private bool con1 = false;
+        private bool rofs2FolderChosen = false;
+        private bool exportFolderChosen = false;
         private ProjectUtils funcs;
         private long lastSize;
         private long firstSize;
@@ -497,9 +497,9 @@ namespace RLT
                     }));
                     });
                 DisableEnableButtons(true);
-                con = true;
+                rofs2FolderChosen = true;
                 remove.Visible = true;
-                if (con1) Extract.Visible = true;
+                if (exportFolderChosen) Extract.Visible = true;
             }
         }
 
@@ -516,8 +516,8 @@ namespace RLT
             }
             else
             {
-                con1 = true;
-                if (con) Extract.Visible = true;
+                exportFolderChosen = true;
+                if (rofs2FolderChosen) Extract.Visible = true;
             }
         }
 
@@ -626,7 +626,7 @@ namespace RLT
             cSize.Text = null;
             remove.Visible = false;
             extractedTxt.Text = null;
-            con1 = false;
+            exportFolderChosen = false;
             newSizeLbl.Visible = false;
             newSizeTxt.Visible = false;
             sizeClearLbl.Visible = false;
