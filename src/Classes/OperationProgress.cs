@@ -4,18 +4,18 @@ namespace RLT
 {
     class OperationProgress: EventArgs
     {
-        private int progressPrecentage;
+        private int progressPercentage;
         private string currentFileName;
 
         public OperationProgress(int current, int total, string filename = "Unknown File Name")
         {
-            progressPrecentage = (current * 100) / total;
+            progressPercentage = (current * 100) / total;
             currentFileName = filename;
         }
 
         public OperationProgress(int progress, string filename = "Unknown File Name")
         {
-            progressPrecentage = progress;
+            progressPercentage = progress;
             currentFileName = filename;
         }
 
@@ -31,7 +31,7 @@ namespace RLT
         {
             get
             {
-                return progressPrecentage;
+                return progressPercentage;
             }
         }
     }

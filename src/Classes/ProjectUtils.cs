@@ -10,9 +10,9 @@ namespace RLT
 {
     class ProjectUtils
     {
-        public delegate void ExecptionsEvents(object sender, ExceptionEventArgs e);
+        public delegate void ExceptionsEvents(object sender, ExceptionEventArgs e);
         public delegate void OperationProgressReport(object sender, OperationProgress e);
-        public event ExecptionsEvents ExceptionFired;
+        public event ExceptionsEvents ExceptionFired;
         public event OperationProgressReport Report;
 
         string rofs2Path, extractedPath, LangCode, LangName, defaultLang;
