@@ -5,15 +5,15 @@ namespace RLT
     class ExceptionEventArgs: EventArgs
     {
         private Exception e;
-        private bool messageBox;
+        private bool displayToUser;
 
-        public ExceptionEventArgs(Exception e, bool message)
+        public ExceptionEventArgs(Exception e, bool displayToUser)
         {
             this.e = e;
-            messageBox = message;
+            this.displayToUser = displayToUser;
         }
 
         public Exception ExceptionFired { get { return e; } }
-        public bool DisplayToUser { get { return messageBox; } }
+        public bool DisplayToUser { get { return displayToUser; } }
     }
 }
